@@ -305,7 +305,7 @@ public static class Scene
                 DamageBox("DashQ", true, 15, new Vector3(0, 1, 0), new Vector3(4, 2, 4)),
                 DamageBox("DashQWind", true, 15, new Vector3(0, 1, 0), new Vector3(4, 2, 4), 10)),
             Colliders("Yasuo_R", Many(3, i => DamageBox("R" + i, true, i == 2 ? 40 : 20, new Vector3(0, 4, 2), new Vector3(4, 12, 5), i == 2 ? -10 : -0.5f))),
-            Colliders("Arashi_A", Many(5, i => DamageBox("ArashiSlash" + i, false, i == 4 ? 10 : 5, new Vector3(0, 1, 1.2f), new Vector3(2, 2, 2)))),
+            Colliders("Arashi_A", Many(5, i => DamageBox("ArashiSlash" + i, false, i == 4 ? 10 : 5, new Vector3(0, 1, 1.5f), new Vector3(2.5f, 2, 3)))),
         };
         Root("ColliderManager").AddComponent<ColliderManager>().ColliderAssetList = list;
     }
