@@ -30,6 +30,9 @@ public static class Scene
         ground.layer = 6;
         ground.transform.position = new Vector3(0, -0.5f, 0);
         ground.AddComponent<BoxCollider>().size = new Vector3(1000, 1, 1000);
+        // The project's layer collision matrix: the dead (layer 11) are out of reach of the
+        // damage colliders (layer 0).
+        Physics.IgnoreLayerCollision(11, 0);
         BuildSounds();
         BuildEffects();
         BuildColliders();

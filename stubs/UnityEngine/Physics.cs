@@ -368,6 +368,27 @@ namespace UnityEngine
         /// </summary>
         private static HashSet<(int, int, int, int)> s_Pairs = new HashSet<(int, int, int, int)>();
 
+        /// <summary>
+        /// The layer collision matrix of the project's physics settings: pairs of layers that
+        /// neither push each other nor trigger.
+        /// </summary>
+        private static readonly HashSet<(int, int)> s_IgnoredLayers = new HashSet<(int, int)>();
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            var key = (Math.Min(layer1, layer2), Math.Max(layer1, layer2));
+            if (ignore)
+                s_IgnoredLayers.Add(key);
+            else
+                s_IgnoredLayers.Remove(key);
+        }
+
+        private static bool Collide(Collider a, Collider b)
+        {
+            int layerA = a.gameObject.layer, layerB = b.gameObject.layer;
+            return !s_IgnoredLayers.Contains((Math.Min(layerA, layerB), Math.Max(layerA, layerB)));
+        }
+
         private static Collider[] Colliders()
         {
             return Host.Running<Collider>().ToArray();
@@ -380,7 +401,7 @@ namespace UnityEngine
         internal static void Simulate(float step)
         {
             Collider[] colliders = Colliders();
-            var statics = new List<Box>();
+            var statics = new List<Collider>();
             var attached = new Dictionary<Rigidbody, List<Collider>>();
             foreach (Collider collider in colliders)
             {
@@ -388,7 +409,7 @@ namespace UnityEngine
                     continue;
                 Rigidbody owner = collider.attachedRigidbody;
                 if (owner == null)
-                    statics.Add(collider.WorldBox);
+                    statics.Add(collider);
                 else
                 {
                     if (!attached.TryGetValue(owner, out List<Collider> list))
@@ -407,8 +428,11 @@ namespace UnityEngine
                 {
                     foreach (Collider collider in own)
                     {
-                        foreach (Box box in statics)
-                            PushOut(body, collider, box);
+                        foreach (Collider ground in statics)
+                        {
+                            if (Collide(collider, ground))
+                                PushOut(body, collider, ground.WorldBox);
+                        }
                     }
                 }
             }
@@ -453,7 +477,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < colliders.Length; j++)
                 {
                     Collider a = colliders[i], b = colliders[j];
-                    if (!a.isTrigger && !b.isTrigger || a.gameObject == b.gameObject || !boxes[i].Touches(boxes[j]))
+                    if (!a.isTrigger && !b.isTrigger || a.gameObject == b.gameObject || !Collide(a, b) || !boxes[i].Touches(boxes[j]))
                         continue;
                     if (a.id > b.id)
                         (a, b) = (b, a);
