@@ -200,7 +200,7 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time)
         {
-            Host.invokes.Add(new Host.PendingInvoke { owner = this, methodName = methodName, time = Host.now + time, frame = Time.frameCount });
+            Host.invokes.Add(new Host.PendingInvoke { owner = this, methodName = methodName, time = Time.time + time, frame = Time.frameCount });
         }
 
         public void CancelInvoke(string methodName)
@@ -260,7 +260,7 @@ namespace UnityEngine
                 return;
             }
             resumeFrame = Time.frameCount + 1;
-            resumeTime = routine.Current is WaitForSeconds wait ? Host.now + wait.seconds : 0;
+            resumeTime = routine.Current is WaitForSeconds wait ? Time.time + wait.seconds : 0;
         }
 
         internal void Stop()

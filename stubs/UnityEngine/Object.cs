@@ -65,11 +65,7 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            if (original is GameObject gameObject)
-                return (T)(Object)Clone(gameObject);
-            Object copy = (Object)original.MemberwiseClone();
-            copy.name = original.name + "(Clone)";
-            return (T)copy;
+            return (T)(Object)Clone((GameObject)(Object)original);
         }
 
         /// <summary>
