@@ -6,6 +6,8 @@ using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.UI;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
+
 /// <summary>
 /// Builds the game's scene in code, as the scene and prefab assets would hold it: each object is
 /// built inactive and its fields set, then the scene's objects are activated in order, so that
@@ -83,7 +85,7 @@ public static class Scene
         return AudioClip.Create(name, (int)(44100 * seconds), 1, 44100, false);
     }
 
-    static SoundAssetList_SO.Sound Sound(string name, int count = 1, SoundData_SO data = null)
+    internal static SoundAssetList_SO.Sound Sound(string name, int count = 1, SoundData_SO data = null)
     {
         data = data ?? ScriptableObject.CreateInstance<SoundData_SO>();
         data.name = name;
@@ -153,7 +155,7 @@ public static class Scene
         return impulse.gameObject;
     }
 
-    static EffectAssetList_SO.Effect Effects(string name, params GameObject[] clips)
+    internal static EffectAssetList_SO.Effect Effects(string name, params GameObject[] clips)
     {
         var data = ScriptableObject.CreateInstance<EffectData_SO>();
         data.name = name;
@@ -211,7 +213,7 @@ public static class Scene
         Root("EffectManager").AddComponent<EffectManager>().EffectAssetList = list;
     }
 
-    static GameObject BuildArrow()
+    internal static GameObject BuildArrow()
     {
         GameObject arrow = Node("Arrow");
         arrow.tag = "FlyingItem";
@@ -242,7 +244,7 @@ public static class Scene
         return beam;
     }
 
-    static GameObject BuildHealItem()
+    internal static GameObject BuildHealItem()
     {
         GameObject heal = Node("HealItem");
         heal.tag = "Item";

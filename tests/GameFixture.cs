@@ -31,8 +31,8 @@ public static class SharedAssets
         var sounds = ScriptableObject.CreateInstance<SoundAssetList_SO>();
         sounds.List = new[]
         {
-            Sound("RangeHitSE", ScriptableObject.CreateInstance<DecaySoundData_SO>()), Sound("Swell", swell),
-            Sound("ChildSE"), Sound("HealSE"), Sound("ArrowBreakSE"),
+            Scene.Sound("RangeHitSE", 1, ScriptableObject.CreateInstance<DecaySoundData_SO>()), Scene.Sound("Swell", 1, swell),
+            Scene.Sound("ChildSE"), Scene.Sound("HealSE"), Scene.Sound("ArrowBreakSE"),
         };
         var soundManager = Manager<SoundManager>("SoundManager");
         soundManager.Tasks = sounds;
@@ -42,10 +42,10 @@ public static class SharedAssets
         var effects = ScriptableObject.CreateInstance<EffectAssetList_SO>();
         effects.List = new[]
         {
-            Effects("Spark", Effect("Spark", 0.5f, new Vector3(0, 1, 2), new Vector3(0, 30, 0), 2), Effect("Ember", 2)),
-            Effects("Item", Arrow(), Effect("MagicBeam", 2), HealItem()),
-            Effects("Heal", Effect("HealGlow", 1)),
-            Effects("ArrowBreak", Effect("ArrowBreak", 0.5f)),
+            Scene.Effects("Spark", Effect("Spark", 0.5f, new Vector3(0, 1, 2), new Vector3(0, 30, 0), 2), Effect("Ember", 2)),
+            Scene.Effects("Item", Scene.BuildArrow(), Effect("MagicBeam", 2), Scene.BuildHealItem()),
+            Scene.Effects("Heal", Effect("HealGlow", 1)),
+            Scene.Effects("ArrowBreak", Effect("ArrowBreak", 0.5f)),
         };
         var effectManager = Manager<EffectManager>("EffectManager");
         effectManager.EffectAssetList = effects;
@@ -77,13 +77,6 @@ public static class SharedAssets
         return Prefab(name).AddComponent<T>();
     }
 
-    private static SoundAssetList_SO.Sound Sound(string name, SoundData_SO data = null)
-    {
-        data = data ?? ScriptableObject.CreateInstance<SoundData_SO>();
-        data.name = name;
-        data.Clips = new[] { AudioClip.Create(name, 44100, 1, 44100, false) };
-        return new SoundAssetList_SO.Sound { Name = name, Asset = data };
-    }
 
     private static GameObject Effect(string name, float life, Vector3 position = default, Vector3 euler = default, float scale = 1)
     {
@@ -96,52 +89,8 @@ public static class SharedAssets
         return effect.gameObject;
     }
 
-    private static EffectAssetList_SO.Effect Effects(string name, params GameObject[] clips)
-    {
-        var data = ScriptableObject.CreateInstance<EffectData_SO>();
-        data.name = name;
-        data.Clips = clips;
-        return new EffectAssetList_SO.Effect { Name = name, Asset = data };
-    }
 
-    private static GameObject Arrow()
-    {
-        GameObject arrow = Prefab("Arrow");
-        arrow.tag = "FlyingItem";
-        var item = arrow.AddComponent<ArrowItem>();
-        item.m_RigidBody = arrow.AddComponent<Rigidbody>();
-        item.m_Collider = arrow.AddComponent<BoxCollider>();
-        item.m_Collider.isTrigger = true;
-        item.m_Collider.size = new Vector3(0.2f, 0.2f, 1);
-        item.m_TrailRenderer = arrow.AddComponent<TrailRenderer>();
-        item.m_DamageCollider = arrow.AddComponent<CommonDamageCollider>();
-        item.m_DamageCollider.TargetTag = new[] { "Player" };
-        item.m_DamageCollider.Damage = 5;
-        item.m_RG = arrow.AddComponent<RecyclableGameObject>();
-        item.m_RG._Type = RecyclableGameObject.Type.Effect;
-        item.m_RG.Action = RecyclableGameObject.EndingAction.None;
-        item.m_RG.Life = 4;
-        return arrow;
-    }
 
-    private static GameObject HealItem()
-    {
-        GameObject heal = Prefab("HealItem");
-        heal.tag = "Item";
-        var pooled = heal.AddComponent<RecyclableGameObject>();
-        pooled._Type = RecyclableGameObject.Type.Effect;
-        pooled.Life = 10;
-        var item = heal.AddComponent<HealItem>();
-        item.health = 20;
-        item.healSoundName = "HealSE";
-        item.healEffectName = "Heal";
-        var trigger = heal.AddComponent<BoxCollider>();
-        trigger.isTrigger = true;
-        trigger.center = new Vector3(0, 1, 0);
-        trigger.size = new Vector3(1, 2, 1);
-        heal.AddComponent<VerticalBillboard>();
-        return heal;
-    }
 
     private static GameObject DamageBox(string name, Vector3 position, Vector3 euler, Vector3 scale)
     {
