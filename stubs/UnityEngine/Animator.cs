@@ -40,11 +40,6 @@ namespace UnityEngine
         /// </summary>
         public IReadOnlyCollection<string> triggersSet => m_Triggers.AsReadOnly();
 
-        /// <summary>
-        /// Host-side: the playing state's name, or null when none plays.
-        /// </summary>
-        public string currentStateName => m_Chain == null ? null : m_Chain[m_Index].name;
-
         public void SetTrigger(string name)
         {
             m_Triggers.Remove(name);

@@ -112,8 +112,6 @@ namespace UnityEngine
             get { return m_Enabled; }
             set { SetEnabled(value); }
         }
-
-        public bool isActiveAndEnabled => running;
     }
 
     public class MonoBehaviour : Behaviour

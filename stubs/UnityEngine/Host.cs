@@ -62,7 +62,7 @@ namespace UnityEngine
                 fixedNow += Time.fixedDeltaTime;
                 Time.time = (float)fixedNow;
                 Time.deltaTime = Time.fixedDeltaTime;
-                foreach (MonoBehaviour behaviour in Running())
+                foreach (MonoBehaviour behaviour in Running<MonoBehaviour>())
                 {
                     if (behaviour.started)
                         Call(behaviour, "FixedUpdate", null);
@@ -72,7 +72,7 @@ namespace UnityEngine
             Time.time = (float)now;
             Time.deltaTime = deltaTime;
             RunStarts();
-            foreach (MonoBehaviour behaviour in Running())
+            foreach (MonoBehaviour behaviour in Running<MonoBehaviour>())
             {
                 if (behaviour.started && behaviour.running)
                     Call(behaviour, "Update", null);
@@ -95,7 +95,7 @@ namespace UnityEngine
 
         private static void RunStarts()
         {
-            foreach (MonoBehaviour behaviour in Running())
+            foreach (MonoBehaviour behaviour in Running<MonoBehaviour>())
             {
                 if (!behaviour.started && behaviour.running)
                 {
@@ -103,11 +103,6 @@ namespace UnityEngine
                     Call(behaviour, "Start", null);
                 }
             }
-        }
-
-        private static IEnumerable<MonoBehaviour> Running()
-        {
-            return components.OfType<MonoBehaviour>().Where(x => x.running).ToArray();
         }
 
         internal static IEnumerable<T> Running<T>() where T : Component

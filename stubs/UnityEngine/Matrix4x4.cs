@@ -36,24 +36,5 @@ namespace UnityEngine
             m.m33 = 1f;
             return m;
         }
-
-        public Vector3 MultiplyPoint(Vector3 point)
-        {
-            float px = m00 * point.x + m01 * point.y + m02 * point.z + m03;
-            float py = m10 * point.x + m11 * point.y + m12 * point.z + m13;
-            float pz = m20 * point.x + m21 * point.y + m22 * point.z + m23;
-            float pw = m30 * point.x + m31 * point.y + m32 * point.z + m33;
-            if (pw != 0f && pw != 1f)
-            {
-                float inv = 1f / pw;
-                return new Vector3(px * inv, py * inv, pz * inv);
-            }
-            return new Vector3(px, py, pz);
-        }
-
-        public Vector3 GetPosition()
-        {
-            return new Vector3(m03, m13, m23);
-        }
     }
 }

@@ -14,9 +14,9 @@ namespace UnityEngine
         }
 
         // Uniform in 0..1, both ends included.
-        public static float value
+        private static float Value()
         {
-            get { return rng.Next(0, 0x1000001) / (float)0x1000000; }
+            return rng.Next(0, 0x1000001) / (float)0x1000000;
         }
 
         // max exclusive; min when equal; a value in (max, min] when max < min, as Unity.
@@ -36,7 +36,7 @@ namespace UnityEngine
         // Both bounds inclusive.
         public static float Range(float minInclusive, float maxInclusive)
         {
-            float t = value;
+            float t = Value();
             if (t >= 1f)
             {
                 return maxInclusive;
