@@ -436,7 +436,7 @@ namespace UnityEngine
                     }
                 }
             }
-            SendTriggerEnters(Colliders());
+            SendTriggerEnters(colliders);
         }
 
         /// <summary>
