@@ -93,12 +93,17 @@ public static class Scene
         return new SoundAssetList_SO.Sound { Name = name, Asset = data };
     }
 
-    static void BuildSounds()
+    internal static GameObject SoundCarrier()
     {
         GameObject prefab = Node("Sound");
         var carrier = prefab.AddComponent<SoundPrefab>();
         carrier.audioSource = prefab.AddComponent<AudioSource>();
         carrier._Type = RecyclableGameObject.Type.Sound;
+        return prefab;
+    }
+
+    static void BuildSounds()
+    {
         var windWall = ScriptableObject.CreateInstance<SoundData_SO>();
         windWall.AppearTime = 0.5f;
         windWall.LastTime = 2;
@@ -120,7 +125,7 @@ public static class Scene
         };
         var manager = Root("SoundManager").AddComponent<SoundManager>();
         manager.Tasks = list;
-        manager.soundPrefab = prefab;
+        manager.soundPrefab = SoundCarrier();
     }
     #endregion
 

@@ -19,10 +19,6 @@ public static class SharedAssets
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();
 
-        GameObject carrier = Prefab("Sound");
-        var sound = carrier.AddComponent<SoundPrefab>();
-        sound.audioSource = carrier.AddComponent<AudioSource>();
-        sound._Type = RecyclableGameObject.Type.Sound;
         var swell = ScriptableObject.CreateInstance<SoundData_SO>();
         swell.AppearTime = 0.5f;
         swell.LastTime = 1;
@@ -36,7 +32,7 @@ public static class SharedAssets
         };
         var soundManager = Manager<SoundManager>("SoundManager");
         soundManager.Tasks = sounds;
-        soundManager.soundPrefab = carrier;
+        soundManager.soundPrefab = Scene.SoundCarrier();
         soundManager.gameObject.SetActive(true);
 
         var effects = ScriptableObject.CreateInstance<EffectAssetList_SO>();
