@@ -22,7 +22,12 @@ public class ColliderManager : Singleton<ColliderManager>
     {
         foreach (var item in ColliderAssetList.List)
         {
-            LoadedColliderList.Add(item.Name, item.Asset);
+            // The table is static, so a later manager's Awake finds its names there already: the
+            // first entry wins.
+            if (!LoadedColliderList.ContainsKey(item.Name))
+            {
+                LoadedColliderList.Add(item.Name, item.Asset);
+            }
         }
     }
 

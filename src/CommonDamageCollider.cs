@@ -19,11 +19,10 @@ public class CommonDamageCollider : MonoBehaviour
     {
         if (!Harmless)
         {
-            if (IsFitTag(other))
+            // A matching collider without an Entity, such as the ground under an empty tag list,
+            // takes no damage.
+            if (IsFitTag(other) && other.TryGetComponent(out Entity entity))
             {
-                // A target matching the tags must carry an Entity, otherwise this is a null
-                // dereference.
-                Entity entity = other.GetComponent<Entity>();
                 if (entity.invincible)
                     return;
 

@@ -16,8 +16,8 @@ public class EffectManager : Singleton<EffectManager>
     }
 
     /// <summary>
-    /// Static, so the table outlives the instance; LoadEffects uses Add, so a duplicate name in the
-    /// list, or a second Awake in the same run, throws.
+    /// Static, so the table outlives the instance; LoadEffects skips a name it already holds, so
+    /// the first entry wins, also across a second Awake in the same run.
     /// </summary>
     private static Dictionary<string, EffectData_SO> LoadedEffectList = new Dictionary<string, EffectData_SO>();
     /// <summary>
@@ -33,7 +33,10 @@ public class EffectManager : Singleton<EffectManager>
     {
         foreach (var element in EffectAssetList.List)
         {
-            LoadedEffectList.Add(element.Name, element.Asset);
+            if (!LoadedEffectList.ContainsKey(element.Name))
+            {
+                LoadedEffectList.Add(element.Name, element.Asset);
+            }
         }
     }
 

@@ -49,13 +49,13 @@ public class EnemyManager : Singleton<EnemyManager>
         Count = 7;
         Interval = 20f;
 
-        StartCoroutine(Waiting());
+        // Held until Waiting hands over to LoopGenerate, so a GameOver within the first three
+        // seconds stops the wait.
+        EnemyGenerator = StartCoroutine(Waiting());
     }
 
     void GameOver()
     {
-        // EnemyGenerator is set only three seconds after GameStart, so a GameOver sooner than that
-        // passes null here.
         StopCoroutine(EnemyGenerator);
         arrowLauncher.enabled = false;
         arrowLauncher.StopAllCoroutines();

@@ -7,6 +7,7 @@ public class FrameEventManager : MonoBehaviour
 {
     public void DashAttackStart()
     {
-        SendMessage("DashAttackStart");
+        // Sent on to the parent: sent to this object, it would come back here.
+        transform.parent.SendMessage("DashAttackStart");
     }
 }

@@ -105,9 +105,10 @@ public class RangeDamageCollider : CommonCollider
 
                 DamageEventObservers?.Invoke(other);
 
-                // Matching colliders must carry an Entity, or the access below fails.
+                // A matching collider without an Entity, such as the ground under an empty tag
+                // list, takes no damage.
                 Entity entity = other.GetComponent<Entity>();
-                if (entity.invincible)
+                if (!entity || entity.invincible)
                     return;
                 entity.TakeDamage(Damage, KnockOffPower);    // 进行伤害处理
 

@@ -36,6 +36,20 @@ public class CombatTests : GameWorld
         Frames(3);
         Assert.Equal(new[] { 30f, 30f, 50f, 50f }, new[] { first.health, second.health, friend.health, guarded.health });
         Assert.Equal(2, Sounds("RangeHitSE"));
+
+        // With no tags the ground matches too, and takes no damage.
+        Box("Ground", 6, at + new Vector3(0, -0.5f, 20), new Vector3(4, 1, 4)).SetActive(true);
+        GameObject sweep = Box("Sweep", 0, at + new Vector3(0, 0.4f, 20), Vector3.one, true);
+        var sweeper = sweep.AddComponent<RangeDamageCollider>();
+        sweeper.Action = RecyclableGameObject.EndingAction.None;
+        var touched = new List<string>();
+        sweeper.DamageEventObservers += x => touched.Add(x.name);
+        Assert.DoesNotContain("Exception", Logged(() =>
+        {
+            sweep.SetActive(true);
+            Frames(2);
+        }));
+        Assert.Equal(new[] { "Ground" }, touched);
     }
 
     [Fact]
@@ -67,6 +81,14 @@ public class CombatTests : GameWorld
         Frames(3);
         Assert.Equal(95, hero.health + ally.health);
         Assert.Equal(2, touched.Count);
+
+        // With no tags the ground matches too: it takes no damage and uses the collider up.
+        damager.TargetTag = new string[0];
+        bolt.SetActive(false);
+        bolt.transform.position = at + new Vector3(20, 0, 0);
+        bolt.SetActive(true);
+        Frames(3);
+        Assert.Equal(new[] { touched[0], "Ground", "Ground" }, touched);
     }
 
     [Fact]

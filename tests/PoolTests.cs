@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -53,19 +52,38 @@ public class PoolTests : GameWorld
         EffectManager.Recycle(spark);
         ColliderManager.Recycle(slash);
 
-        TextWriter log = Host.Log;
-        var errors = new StringWriter();
-        Host.Log = errors;
-        try
+        string errors = Logged(() =>
         {
             Assert.Null(EffectManager.GetEffect("Nothing", 0));
             Assert.Null(ColliderManager.GetCollider("Nothing", 0));
-        }
-        finally
+        });
+        Assert.Equal(2, Regex.Matches(errors, "Error: .*Nothing").Count);
+    }
+
+    [Fact]
+    public void ASecondManagerLoadsItsNewNamesAndKeepsTheFirstOnes()
+    {
+        GameObject glint = Make("Glint");
+        glint.AddComponent<CommonEffect>()._Type = RecyclableGameObject.Type.Effect;
+        var effects = ScriptableObject.CreateInstance<EffectAssetList_SO>();
+        effects.List = new[] { Scene.Effects("Spark", glint, glint), Scene.Effects("Glint", glint) };
+        var sweeps = ScriptableObject.CreateInstance<ColliderData_SO>();
+        sweeps.Clips = new[] { Make("Sweep") };
+        var colliders = ScriptableObject.CreateInstance<ColliderAssetList_SO>();
+        colliders.List = new[]
         {
-            Host.Log = log;
-        }
-        Assert.Equal(2, Regex.Matches(errors.ToString(), "Error: .*Nothing").Count);
+            new ColliderAssetList_SO.Collider { Name = "Slash", Asset = sweeps },
+            new ColliderAssetList_SO.Collider { Name = "Sweep", Asset = sweeps },
+        };
+        GameObject second = Make("Managers");
+        second.AddComponent<EffectManager>().EffectAssetList = effects;
+        second.AddComponent<ColliderManager>().ColliderAssetList = colliders;
+        Assert.DoesNotContain("Exception", Logged(() => second.SetActive(true)));
+        GameObject ember = EffectManager.GetEffect("Spark", 1);
+        Assert.Equal(2, ember.GetComponent<CommonEffect>().Life);
+        Assert.Equal("Glint0", EffectManager.GetEffect("Glint", 0).name);
+        Assert.Equal("Sweep0", ColliderManager.GetCollider("Sweep", 0).name);
+        EffectManager.Recycle(ember);
     }
 
     [Fact]

@@ -201,6 +201,47 @@ public class RuleTests : GameWorld
     }
 
     [Fact]
+    public void GameOverBeforeTheFirstWaveStopsIt()
+    {
+        Make("Hero", "Player").SetActive(true);
+        GameObject managerObject = Make("EnemyManager");
+        var launcher = Child(managerObject, "ArrowLauncher").AddComponent<ArrowLauncher>();
+        launcher.enabled = false;
+        var manager = managerObject.AddComponent<EnemyManager>();
+        manager.arrowLauncher = launcher;
+        manager.spawnPoints = new[] { new Vector3(1300, 0, 0) };
+        manager.Enemies = new[] { Make("Grunt") };
+        managerObject.SetActive(true);
+        manager.SendMessage("GameStart");
+        Seconds(1);
+        manager.SendMessage("GameOver");
+        Seconds(3);
+        Assert.Empty(EnemyManager.activeEnemies);
+    }
+
+    private class DashReceiver : MonoBehaviour
+    {
+        public int count;
+
+        void DashAttackStart()
+        {
+            count++;
+        }
+    }
+
+    [Fact]
+    public void FrameEventIsSentOnToTheCharacter()
+    {
+        GameObject character = Make("Character");
+        var receiver = character.AddComponent<DashReceiver>();
+        GameObject model = Child(character, "Model");
+        model.AddComponent<FrameEventManager>();
+        character.SetActive(true);
+        model.SendMessage("DashAttackStart");
+        Assert.Equal(1, receiver.count);
+    }
+
+    [Fact]
     public void EnemyRespawnScalesWithTheWave()
     {
         GameObject managerObject = Make("EnemyManager");

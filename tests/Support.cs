@@ -92,6 +92,25 @@ public abstract class World : IDisposable
         Frames((int)Math.Ceiling(seconds * 60));
     }
 
+    /// <summary>
+    /// What the stand-in logs while the action runs.
+    /// </summary>
+    protected static string Logged(Action action)
+    {
+        TextWriter log = Host.Log;
+        var written = new StringWriter();
+        Host.Log = written;
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Host.Log = log;
+        }
+        return written.ToString();
+    }
+
     public void Dispose()
     {
         foreach (GameObject go in made)

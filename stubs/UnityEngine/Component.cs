@@ -49,6 +49,12 @@ namespace UnityEngine
             return m_GameObject.GetComponent<T>();
         }
 
+        public bool TryGetComponent<T>(out T component)
+        {
+            component = GetComponent<T>();
+            return component != null;
+        }
+
         public void SendMessage(string methodName)
         {
             m_GameObject.SendMessage(methodName, null);
