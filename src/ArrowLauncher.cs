@@ -34,9 +34,8 @@ public class ArrowLauncher : MonoBehaviour
             Vector3 flyDirecion = t_Player.position - createPoint;
             // Horizontal direction only; vertical motion comes from the velocity term below.
             flyDirecion.y = 0;
-            // Random.Range is evaluated again on each loop check, so the count is not one fixed
-            // draw in [min, max).
-            for (int i = 0; i < Random.Range(min, max); i++)
+            // One draw of the count in [min, max) for the volley.
+            for (int i = 0, count = Random.Range(min, max); i < count; i++)
             {
                 targetPoint = createPoint;
                 targetPoint.x += Random.Range(-5.0f, 5.0f);

@@ -130,7 +130,7 @@ public class Entity : MonoBehaviour
         if (knockOffPower > 0 || (knockOffPower < 0 && knockOff))
         {
             m_Animator.ResetTrigger("FallToGround");
-            KnockOff(knockOffPower);
+            KnockOff(Mathf.Abs(knockOffPower));
             m_Animator.SetTrigger("KnockOff");
         }
         else

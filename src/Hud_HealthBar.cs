@@ -27,7 +27,12 @@ public class Hud_HealthBar : MonoBehaviour
     private void Update()
     {
         if (!m_Entity)
+        {
+            // An enemy destroyed under its bar gives the bar back to the pool.
+            if (forEnemy)
+                Hud_EnemyHealthBar.Recycle(this);
             return;
+        }
 
         // The bar is refreshed only on change, so z marks when health last changed.
         if (oldData.x != m_Entity.health || oldData.y != m_Entity.healthMax)

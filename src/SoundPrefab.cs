@@ -5,6 +5,10 @@ public class SoundPrefab : RecyclableGameObject
     public AudioSource audioSource;
 
     private float[] TimeData;
+    /// <summary>
+    /// The carrier's own min and max distances, kept from its first use for the plain sounds.
+    /// </summary>
+    private float[] PlainDistance;
 
     public void SetData(AudioClip clip, float min, float max)
     {
@@ -24,10 +28,16 @@ public class SoundPrefab : RecyclableGameObject
 
         audioSource.clip = data.Clips[index];
 
+        PlainDistance = PlainDistance ?? new float[2] { audioSource.minDistance, audioSource.maxDistance };
         if (data is DecaySoundData_SO)
         {
             audioSource.minDistance = (data as DecaySoundData_SO).MinDistance;
             audioSource.maxDistance = (data as DecaySoundData_SO).MaxDistance;
+        }
+        else
+        {
+            audioSource.minDistance = PlainDistance[0];
+            audioSource.maxDistance = PlainDistance[1];
         }
 
         audioSource.rolloffMode = AudioRolloffMode.Linear;
