@@ -491,8 +491,9 @@ public static class Scene
         launcher.min = 2;
         launcher.max = 4;
         var enemies = manager.AddComponent<EnemyManager>();
-        Vector3 ground = new Vector3(HeroSpawn.x, 0, HeroSpawn.z);
-        enemies.spawnPoints = new[] { ground + new Vector3(15, 0, 0), ground + new Vector3(-15, 0, 0), ground + new Vector3(0, 0, 15), ground + new Vector3(0, 0, -15) };
+        // As high above the ground as the hero's spawn point: a new enemy's agent places it on the
+        // ground, while a pooled one, its agent off, drops and lands, which hands it to its agent.
+        enemies.spawnPoints = new[] { HeroSpawn + new Vector3(15, 0, 0), HeroSpawn + new Vector3(-15, 0, 0), HeroSpawn + new Vector3(0, 0, 15), HeroSpawn + new Vector3(0, 0, -15) };
         enemies.Enemies = new[] { arashi };
         enemies.arrowLauncher = launcher;
     }

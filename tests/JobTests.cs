@@ -392,7 +392,7 @@ show
     [Fact]
     public void DeathRestartAndQuit()
     {
-        var run = new Run("seed 2\npress Space\nwait 39.5\nshow\npress Return\nwait 0.1\nshow\nwait 1\npress Return\nwait 0.1\nshow\npress Space\nwait 1.2\nshow\npress Escape\nwait 1\nshow\n");
+        var run = new Run("seed 2\npress Space\nwait 39.5\nshow\npress Return\nwait 0.1\nshow\nwait 1\npress Return\nwait 0.1\nshow\npress Space\nwait 1.2\nshow\nwait 2.3\nshow\nwait 3\nshow\npress Escape\nwait 1\nshow\n");
         Assert.Equal("True", run.Value(0, "hero", "dead"));
         Assert.Equal("True", run.Value(0, "hud", "gameOver"));
         Assert.Equal(0, run.Number(0, "hero", "health"));
@@ -407,8 +407,11 @@ show
         Assert.Empty(run.Enemies(2));
         Assert.Equal(2, Regex.Matches(run.Output, "游戏开始").Count);
         Assert.Equal("True", run.Value(3, "hero", "canControl"));
+        // The next wave, taken from the pool the restart filled, comes on.
+        Assert.NotEmpty(run.Enemies(4));
+        Assert.All(run.Enemies(4).Zip(run.Enemies(5)), x => Assert.True(Distance(Vec(Field(x.First, "pos")), Vec(Field(x.Second, "pos"))) > 1));
         // Escape ends the run: the last show prints nothing.
-        Assert.Equal(4, run.Shows.Length);
+        Assert.Equal(6, run.Shows.Length);
     }
 
     [Fact]

@@ -1,6 +1,7 @@
-// Plain stand-in for Unity's UnityEngine.AI.NavMeshAgent: not the engine. There is no nav mesh: an
-// agent walks straight toward its destination on the horizontal plane, or moves by a velocity
-// that code assigned for that frame.
+// Plain stand-in for Unity's UnityEngine.AI.NavMeshAgent: not the engine. The nav mesh is the top of
+// the static colliders, where an agent is placed when it is switched on; an agent walks straight
+// toward its destination on the horizontal plane, or moves by a velocity that code assigned for
+// that frame.
 using System;
 
 namespace UnityEngine.AI
@@ -63,6 +64,16 @@ namespace UnityEngine.AI
                 m_Velocity = value;
                 m_VelocitySet = true;
             }
+        }
+
+        /// <summary>
+        /// An agent that is switched on is placed on the nav mesh under it.
+        /// </summary>
+        internal override void EngineEnable()
+        {
+            base.EngineEnable();
+            if (Physics.NavMeshBelow(transform.position, out Vector3 onMesh))
+                transform.position = onMesh;
         }
 
         internal override void EngineDisable()

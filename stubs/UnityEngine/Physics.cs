@@ -495,6 +495,26 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// The stand-in's nav mesh is the top of the solid static colliders: the highest point of
+        /// it from one unit above the point to two below.
+        /// </summary>
+        internal static bool NavMeshBelow(Vector3 point, out Vector3 onMesh)
+        {
+            onMesh = point;
+            float nearest = 3;
+            var ray = new Ray(point + Vector3.up, Vector3.down);
+            foreach (Collider collider in Colliders())
+            {
+                if (!collider.isTrigger && collider.attachedRigidbody == null && collider.Raycast(ray, out RaycastHit hit, nearest))
+                {
+                    onMesh = hit.point;
+                    nearest = hit.distance;
+                }
+            }
+            return nearest < 3;
+        }
+
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             hitInfo = default(RaycastHit);
