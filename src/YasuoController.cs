@@ -285,7 +285,7 @@ public class YasuoController : MonoBehaviour
                         }
                     }
                 }
-                UseSkiiE(target);
+                UseSkillE(target);
             }
             if (Input.GetKeyDown(KeyCode.R) && property.R_ColdTime.GetRestTime() == 0)
             {
@@ -474,7 +474,7 @@ public class YasuoController : MonoBehaviour
         SoundManager.PlayChildSound("Yasuo0SE_W_Generate", transform, Vector3.zero, -1);
         SoundManager.PlayChildSound("Yasuo0SE_WindWall", go.transform, Vector3.zero, 0);
     }
-    private void UseSkiiE(Entity target = null)
+    private void UseSkillE(Entity target = null)
     {
         property.m_SkillHud[2].StartCold(property.E_ColdTime);
         property.E_LinkQ = false;
