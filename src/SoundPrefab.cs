@@ -63,20 +63,20 @@ public class SoundPrefab : RecyclableGameObject
     {
         if (TimeData != null)
         {
-            float ActiveTime = Time.time - this.ActiveTime;
+            float elapsedTime = Time.time - ActiveTime;
 
-            if (ActiveTime <= TimeData[0])
+            if (elapsedTime <= TimeData[0])
             {
                 // With an AppearTime of 2, volume is 0.25 at 0.5 seconds.
-                audioSource.volume = ActiveTime / TimeData[0];
+                audioSource.volume = elapsedTime / TimeData[0];
             }
-            else if (ActiveTime <= TimeData[0] + TimeData[1])
+            else if (elapsedTime <= TimeData[0] + TimeData[1])
             {
                 audioSource.volume = 1;
             }
-            else if (ActiveTime <= TimeData[0] + TimeData[1] + TimeData[2])
+            else if (elapsedTime <= TimeData[0] + TimeData[1] + TimeData[2])
             {
-                audioSource.volume = 1 - (ActiveTime - TimeData[0] - TimeData[1]) / TimeData[2];
+                audioSource.volume = 1 - (elapsedTime - TimeData[0] - TimeData[1]) / TimeData[2];
             }
         }
     }

@@ -557,12 +557,12 @@ public class YasuoController : MonoBehaviour
         SetAttackStopping(true);
         AccelerationState = 0;
         property.R_Releasing = true;
-        Vector3 cameraForward = Vector3.ProjectOnPlane((target.position - transform.position).normalized, Vector3.up);
-        transform.forward = cameraForward;
+        Vector3 targetDirection = Vector3.ProjectOnPlane((target.position - transform.position).normalized, Vector3.up);
+        transform.forward = targetDirection;
         targetRotation = transform.rotation;
         // Lands 2.5 units short of the target on its side, raycasting down from one unit above
         // onto mask 64. With no ground there, the hero stays where it stands.
-        if (!Physics.Raycast(target.position - cameraForward * 2.5f + Vector3.up, Vector3.down, out RaycastHit hit, 128, 64))
+        if (!Physics.Raycast(target.position - targetDirection * 2.5f + Vector3.up, Vector3.down, out RaycastHit hit, 128, 64))
             hit.point = transform.position;
         // The dash after-image only plays for jumps of 7.5 units or more.
         if (Vector3.Distance(transform.position, hit.point) >= 7.5f)
