@@ -305,18 +305,16 @@ public class EnemyController : MonoBehaviour
         if (target == null)
             return;
 
-        Motion newMotion;
         if (motion == Motion.Idle)
         {
             // Range(3, 5) gives Left or Right only; from Idle it always strafes, otherwise it is a
             // 50/50 pick between Idle and a strafe.
-            newMotion = (Motion)Random.Range(3, 5);
+            motion = (Motion)Random.Range(3, 5);
         }
         else
         {
-            newMotion = (Random.Range(0, 2) == 0 ? Motion.Idle : (Motion)Random.Range(3, 5));
+            motion = (Random.Range(0, 2) == 0 ? Motion.Idle : (Motion)Random.Range(3, 5));
         }
-        motion = newMotion;
 
         entity.m_Animator.SetInteger("MoveDirection", (int)motion);
         if (motion != Motion.Idle)
